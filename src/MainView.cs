@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MainView : MonoBehaviour
+{
+    public PreviewView mPreviewView;
+    public GalleryView mGalleryView;
+}
