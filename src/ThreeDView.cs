@@ -77,6 +77,10 @@ public class ThreeDView : MonoBehaviour
         File.WriteAllBytes(file, texture.EncodeToJPG());
         Destroy(texture);
         Destroy(renderTexture);
+        if (source != mTexture)
+        {
+            Destroy(source);
+        }
         mLastFileSavePath = file;
         Debug.Log("SaveTexture: " + file);
     }

@@ -258,7 +258,7 @@ namespace UnityEngine
         public static void Load()
         {
             loading = false;
-            foreach (GameObject g in objects.ToArray())
+            foreach (GameObject g in objects.FindAll(delegate (GameObject o) { return o.parent == null; }))
             {
                 g.Refresh();
             }
