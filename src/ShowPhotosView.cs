@@ -444,6 +444,11 @@ public class ShowPhotosView : MonoBehaviour
                                                        },
                                                        delegate () { });
             }
+            else
+            {
+                UIController.GetInstance().mMidDialog.Close();
+                UIController.GetInstance().mMidDialog.Show("上传失败: " + www.downloadHandler.text, delegate () { });
+            }
         }
 
         // The request is disposed and memory is reclaimed after the video bytes have been read
@@ -536,7 +541,13 @@ public class ShowPhotosView : MonoBehaviour
                                                        },
                                                        delegate () { });
             }
+            else
+            {
+                UIController.GetInstance().mMidDialog.Close();
+                UIController.GetInstance().mMidDialog.Show("上传失败: " + www.downloadHandler.text, delegate () { });
+            }
         }
+        www.Dispose();
 
     }
 
@@ -758,10 +769,9 @@ public class ShowPhotosView : MonoBehaviour
     {
         if (mThreeDType == ThreeDView.ThreeDType.TDT_SHOW_VIDEO)
         {
-            // This call has no default, so an unset preference reads as 0 and counts as software
-            // decoding here. GetMediaPlayerCtrl and CheckToTranseCode use a default of 1 for the
-            // same key.
-            int mVideo_hardware = PlayerPrefs.GetInt("video_hardware");
+            // An unset preference counts as hardware decoding only where the hardware player plays:
+            // GetMediaPlayerCtrl reads it with a default of 1 for local files off the desktop.
+            int mVideo_hardware = PlayerPrefs.GetInt("video_hardware", mMediaPlayerCtrl is MediaPlayerCtrl ? 1 : 0);
             Debug.LogError("video_hardware: " + mVideo_hardware);
             // Saving is refused while hardware decoding is selected. The dialog's OK sends the
             // user back to the gallery settings instead of saving.
@@ -821,7 +831,7 @@ public class ShowPhotosView : MonoBehaviour
 
         if (isOnly)
         {
-            StartCoroutine(SaveTextureOnly(mThreeDType, mNames[mCurrnetIndex], path, width, frameRate));
+            yield return StartCoroutine(SaveTextureOnly(mThreeDType, mNames[mCurrnetIndex], path, width, frameRate));
         }
         else
         {

@@ -215,6 +215,8 @@ public class JobTests
     [Fact]
     public void Job12_SavesTheFirstFrameScaledUnlessHardwareDecodingIsSelected()
     {
+        Start(RuntimePlatform.Android);
+        Assert.Contains("Message: " + StringRes.GetStringByName("video_hardware"), Do("open video 0 " + Video("v.mp4") + ";click ShowPhotosView OnClickSaveButton"));
         Start(RuntimePlatform.WindowsPlayer);
         mHost.mShowPhotosView.transCodeScale = 0.5f;
         Do("open video 0 " + Video("v.mp4") + ";click ShowPhotosView OnClickSaveButton");
