@@ -19,6 +19,7 @@ public class ImageView : MonoBehaviour
             if (www.isError)
             {
                 Debug.LogError("OpenPhoto Error:" + www.error);
+                www.Dispose();
                 yield break;
             }
             data = www.downloadHandler.data;
