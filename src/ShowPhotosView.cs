@@ -1,9 +1,7 @@
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
-using System.Threading;
 using System.Runtime.InteropServices;
 using UnityEngine.EventSystems;
 
