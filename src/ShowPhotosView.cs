@@ -568,9 +568,9 @@ public class ShowPhotosView : MonoBehaviour
         else if(mThreeDType == ThreeDView.ThreeDType.TDT_SHOW_VIDEO)
         {
             // check video length
-            string videoLength = mNames[mCurrnetIndex];
-            FileInfo info = new FileInfo(CCGlobal.MEDIA_DIR + "/" + videoLength);
-            Debug.Log(videoLength + ": " + info.Length);
+            string videoName = mNames[mCurrnetIndex];
+            FileInfo info = new FileInfo(CCGlobal.MEDIA_DIR + "/" + videoName);
+            Debug.Log(videoName + ": " + info.Length);
             // Files larger than 50 × 1024 × 1024 = 52,428,800 bytes are rejected before any bytes
             // are read. The length comes from the file in MEDIA_DIR named by mNames, not from
             // mUrls.
