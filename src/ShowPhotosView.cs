@@ -707,12 +707,12 @@ public class ShowPhotosView : MonoBehaviour
         }
         if (mThreeDType == ThreeDView.ThreeDType.TDT_SHOW_VIDEO)
         {
-            int mVideo_hardware = PlayerPrefs.GetInt("video_hardware", 1);
-            Debug.LogError("video_hardware: " + mVideo_hardware);
+            int videoHardware = PlayerPrefs.GetInt("video_hardware", 1);
+            Debug.LogError("video_hardware: " + videoHardware);
             // Snapshots and transcoding read frames through the software player. If hardware
             // decoding is selected (the default is 1), the video is reloaded in the software
             // player and given three seconds to produce frames before FrameInfo is read.
-            if (mVideo_hardware == 1)
+            if (videoHardware == 1)
             {
                 mMediaPlayerCtrl.Stop();
                 mMediaPlayerCtrl.UnLoad();
@@ -769,11 +769,11 @@ public class ShowPhotosView : MonoBehaviour
         {
             // An unset preference counts as hardware decoding only where the hardware player plays:
             // GetMediaPlayerCtrl reads it with a default of 1 for local files off the desktop.
-            int mVideo_hardware = PlayerPrefs.GetInt("video_hardware", mMediaPlayerCtrl is MediaPlayerCtrl ? 1 : 0);
-            Debug.LogError("video_hardware: " + mVideo_hardware);
+            int videoHardware = PlayerPrefs.GetInt("video_hardware", mMediaPlayerCtrl is MediaPlayerCtrl ? 1 : 0);
+            Debug.LogError("video_hardware: " + videoHardware);
             // Saving is refused while hardware decoding is selected. The dialog's OK sends the
             // user back to the gallery settings instead of saving.
-            if (mVideo_hardware == 1)
+            if (videoHardware == 1)
             {
                 UIController.GetInstance().mMidDialog.Show(StringRes.GetStringByName("video_hardware"), OnClickMidDialogOkRestart);
                 yield break;
