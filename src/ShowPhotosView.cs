@@ -803,8 +803,7 @@ public class ShowPhotosView : MonoBehaviour
         }
         else if (mThreeDType == ThreeDView.ThreeDType.TDT_SHOW_VIDEO)
         {
-            System.IntPtr ptr = UNJni.UnityGetUnityFrameInfo();
-            FrameInfo info = (FrameInfo)Marshal.PtrToStructure(ptr, typeof(FrameInfo));
+            FrameInfo info = (FrameInfo)Marshal.PtrToStructure(UNJni.UnityGetUnityFrameInfo(), typeof(FrameInfo));
             // The output width follows the decoded frame width times transCodeScale, so a 0.5
             // scale halves the saved panorama's width.
             width = (int)(info.width * transCodeScale);
